@@ -66,7 +66,7 @@ namespace WELNEVIK
         /// Shows one button per option, in list order, so the chosen index maps straight back to
         /// the option list.
         /// </summary>
-        public static void Show(MessageBoxIcon type, string message, List<MessagingOption> options, Callback cancel)
+        public static void Show(MessageBoxIcon type, string message, List<MessagingOption> options, Callback cancel = null)
         {
             try {
                 if (message != null && !message.Equals(""))

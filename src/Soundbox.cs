@@ -94,7 +94,7 @@ namespace WELNEVIK
         /// <param name="name">Name as in AddSound.</param>
         /// <param name="pitch">-1 to 1</param>
         /// <param name="pan">-1 to 1</param>
-        public static void Play(string name, float pitch, float pan)
+        public static void Play(string name, float pitch = 0f, float pan = 0f)
         {
             // Specify nothing is to be played.
             if (name == null)

@@ -22,7 +22,7 @@ namespace WELNEVIK
 		private static AvatarAnimation celebrateAnimation;
 		private static List<int> rightArmBones;
 		private static List<Matrix> finalBoneTransforms = new List<Matrix>(71);
-		private static AnimationPlaybackMode animationPlaybackMode = AnimationPlaybackMode.Transition;
+		private static AnimationPlaybackMode animationPlaybackMode = AnimationPlaybackMode.All;
 		private static Matrix world, view, projection;
 
 		private static SpriteBatch batch;
@@ -117,6 +117,7 @@ namespace WELNEVIK
 			graphics.PreferredBackBufferWidth = resolution.X;
 			graphics.PreferredBackBufferHeight = resolution.Y;
 			graphics.PreferMultiSampling = true;
+			graphics.PreparingDeviceSettings += (sender, e) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
 			Content.RootDirectory = "Content";
 		}
 
@@ -778,7 +779,7 @@ namespace WELNEVIK
 			var celebrate = celebrateAnimation.BoneTransforms;
 			var wave = waveAnimation.BoneTransforms;
 
-			if (animationPlaybackMode == AnimationPlaybackMode.Transition)
+			if (animationPlaybackMode == AnimationPlaybackMode.All)
 			{
 				for (int bone = 0; bone < finalBoneTransforms.Count; bone++)
 				{
