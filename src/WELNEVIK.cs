@@ -1075,6 +1075,10 @@ namespace WELNEVIK
 		{
 			cindex = index;
 			cmode = mode;
+			// A new game starts from an empty sequence and its own level steps, also after a round
+			// that the trial prompt left.
+			queue.Clear();
+			next_level = false;
 
 			if (cmode == GameMode.Random)
 			{
