@@ -122,12 +122,12 @@ namespace WELNEVIK
                     else if (value > 1.0f)
                     {
                         instance.Volume = 1.0f;
-                        instance.Resume();
+                        Resume();
                     }
                     else
                     {
                         instance.Volume = value;
-                        instance.Resume();
+                        Resume();
                     }
                 }
             }

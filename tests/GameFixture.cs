@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -30,7 +29,6 @@ namespace WELNEVIK.Tests
 
         public GameFixture()
         {
-            setenv("ALSOFT_DRIVERS", "null", 0);
             Environment.SetEnvironmentVariable("WELNEVIK_STORAGE", Saves);
             Out = TextWriter.Synchronized(Output);
             Console.SetOut(Out);
@@ -65,9 +63,6 @@ namespace WELNEVIK.Tests
                 thread.Join(10000);
             }
         }
-
-        [DllImport("libc")]
-        static extern int setenv(string name, string value, int overwrite);
 
         class AnswerReader : TextReader
         {

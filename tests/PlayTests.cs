@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -103,7 +104,9 @@ namespace WELNEVIK.Tests
         [Fact]
         public void E5_TitleMusicFadesOutInPlayAndComesBackOnTheMenus()
         {
+            // The title sound is three seconds long: the music loops past its end.
             ToMainMenu();
+            Thread.Sleep(4000);
             Assert.True(WELNEVIK.TitleMusic.Playing);
             Assert.Equal(0.7f, WELNEVIK.TitleMusic.Volume, 3);
             StartGame(0);
