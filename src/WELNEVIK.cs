@@ -770,7 +770,7 @@ namespace WELNEVIK
 		}
 
 		/// <summary>
-		/// Transition mode plays the celebrate pose for the body but takes the right-arm bones from
+		/// The All mode plays the celebrate pose for the body but takes the right-arm bones from
 		/// the wave animation.
 		/// </summary>
 		private void UpdateTransforms()

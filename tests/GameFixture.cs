@@ -108,7 +108,7 @@ namespace WELNEVIK.Tests
             }
         }
 
-        public static void Wait(Func<bool> condition, int seconds = 30)
+        internal static void Wait(Func<bool> condition, int seconds = 30)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition())
@@ -125,20 +125,20 @@ namespace WELNEVIK.Tests
         }
 
         /// <summary>
-        /// Holds each key for six frames and a tenth of a second, then waits out the menu's input
-        /// lock.
+        /// Holds each key until the menu takes it or six frames pass, shorter than the menu's input
+        /// lock, then waits the lock out.
         /// </summary>
         void Press(params string[] keys)
         {
             foreach (string key in keys)
             {
+                bool unlocked = !Menu.Locked;
                 GameFixture.Xdotool("windowfocus " + game.Window);
                 GameFixture.Xdotool("keydown " + key);
-                Frames(6);
-                Thread.Sleep(100);
+                int start = WELNEVIK.Gametime;
+                Wait(() => (unlocked && Menu.Locked) || WELNEVIK.Gametime - start >= 6);
                 GameFixture.Xdotool("keyup " + key);
                 Frames(16);
-                Thread.Sleep(100);
             }
         }
 
