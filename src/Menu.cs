@@ -662,7 +662,7 @@ namespace WELNEVIK
                                 }
                                 break;
                             // The Game and Ended pages build their rows in SetMenuState. The A
-                            // cases here follow their own index mapping.
+                            // cases here follow those rows; CONTINUE and RESTART only click.
                             case MenuState.Game:
                                 {
                                     if (Guide.IsTrialMode)
@@ -670,10 +670,11 @@ namespace WELNEVIK
                                         switch (cselection)
                                         {
                                             case 0:
+                                            case 1:
                                                 Soundbox.Play("click", -1f);
                                                 Lock();
                                                 break;
-                                            case 1:
+                                            case 3:
                                                 Tools.Purchase(a.Value);
                                                 Soundbox.Play("click", -1f);
                                                 Lock();
@@ -683,7 +684,7 @@ namespace WELNEVIK
                                                 Soundbox.Play("click", -1f);
                                                 Lock();
                                                 break;
-                                            case 3:
+                                            case 4:
                                                 SetMenuState(MenuState.Main);
                                                 Soundbox.Play("click", -1f);
                                                 Lock();
@@ -695,15 +696,16 @@ namespace WELNEVIK
                                         switch (cselection)
                                         {
                                             case 0:
-                                                Soundbox.Play("click", -1f);
-                                                Lock();
-                                                break;
                                             case 1:
-                                                SetMenuState(MenuState.Highscore);
                                                 Soundbox.Play("click", -1f);
                                                 Lock();
                                                 break;
                                             case 2:
+                                                SetMenuState(MenuState.Highscore);
+                                                Soundbox.Play("click", -1f);
+                                                Lock();
+                                                break;
+                                            case 3:
                                                 SetMenuState(MenuState.Main);
                                                 Soundbox.Play("click", -1f);
                                                 Lock();

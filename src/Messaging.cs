@@ -17,8 +17,7 @@ namespace WELNEVIK
     public class Messaging
     {
         /// <summary>
-        /// Shared by every multi-option box; a second call replaces the options and cancel handler
-        /// of one still open.
+        /// Shared by every multi-option box; they belong to the box that is open.
         /// </summary>
         private static Callback mcancel;
         private static List<MessagingOption> moptions;
@@ -71,12 +70,12 @@ namespace WELNEVIK
             try {
                 if (message != null && !message.Equals(""))
                 {
-                    // Stored before the visibility check, so a skipped box still replaces the
-                    // pending options and cancel handler.
-                    moptions = options;
-                    mcancel = cancel;
                     if (Guide.IsVisible == false)
                     {
+                        // Stored only for a box that is shown, so a skipped box leaves the open
+                        // box's options and cancel handler.
+                        moptions = options;
+                        mcancel = cancel;
                         if (message.Length > 255)
                         {
                             message = message.Substring(0, 255);

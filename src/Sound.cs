@@ -59,11 +59,11 @@ namespace WELNEVIK
                     instance.Volume = volume;
                     instance.Pitch = pitch;
                     instance.Pan = pan;
-                    // IsLooped is only ever turned on here, so once set, a later Play with loop
-                    // false still loops.
-                    if (loop && !instance.IsLooped)
+                    // IsLooped follows each Play from Stopped, so a later Play with loop false
+                    // plays once.
+                    if (loop != instance.IsLooped)
                     {
-                        instance.IsLooped = true;
+                        instance.IsLooped = loop;
                     }
                     instance.Play();
                 }
@@ -112,8 +112,9 @@ namespace WELNEVIK
                 if (instance != null && !instance.IsDisposed)
                 {
                     // A volume of zero or less pauses the sound instead of leaving it playing
-                    // silently, and any positive value resumes it; for example 0.5 sets half
-                    // volume and continues a sound paused this way.
+                    // silently, and a positive value resumes only a sound paused this way; for
+                    // example 0.5 sets half volume and continues it.
+                    bool muted = instance.Volume <= 0.0f;
                     if (value <= 0.0f)
                     {
                         instance.Volume = 0.0f;
@@ -122,12 +123,18 @@ namespace WELNEVIK
                     else if (value > 1.0f)
                     {
                         instance.Volume = 1.0f;
-                        Resume();
+                        if (muted)
+                        {
+                            Resume();
+                        }
                     }
                     else
                     {
                         instance.Volume = value;
-                        Resume();
+                        if (muted)
+                        {
+                            Resume();
+                        }
                     }
                 }
             }

@@ -32,8 +32,8 @@ namespace WELNEVIK
         /// selector opens only when the Guide is free.
         /// </summary>
         bool pendent;     // is there a valid Storage awaiting the standard title device ? Changes in game-update routine wait until this is false (device selection over).
-        bool devbusy;     // Is Device Selection busy ?
-        bool conbusy;     // Is Container Selection busy ?
+        volatile bool devbusy;     // Is Device Selection busy ?
+        volatile bool conbusy;     // Is Container Selection busy ?
 
         /// <summary>
         /// Creates a Storage component instance.

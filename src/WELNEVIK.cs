@@ -631,7 +631,7 @@ namespace WELNEVIK
 						SetAvatarAnimation(AnimationPlaybackMode.Wave);
 					}
 				}
-				else
+				else if (!WELNEVIK.IsNewHighscore(GameMode, points))
 				{
 					SetAvatarAnimation(AnimationPlaybackMode.Wave);
 				}
@@ -1164,6 +1164,10 @@ namespace WELNEVIK
 		private static void UnloadAvatar()
 		{
 			avatar_loaded = false;
+			if (avatarRenderer != null)
+			{
+				avatarRenderer.Dispose();
+			}
 			// A fresh list is used so that the next AvatarLoaded adds exactly 71 entries again
 			// instead of appending to the old ones.
 			finalBoneTransforms = new List<Matrix>(71);

@@ -52,12 +52,17 @@ namespace WELNEVIK.Tests
         {
             ToMainMenu();
             Press("Down", "a");
+            // The menu still moves under the open box; the constructive prompt is not shown then,
+            // and the open box keeps its own choices.
+            Wait(() => Guide.IsVisible);
+            Press("Up", "a", "Down", "a");
             Answer("does not have a profile signed-in", "1");
             Wait(() => Gamer.SignedInGamers[PlayerIndex.One] != null);
             Assert.Equal(Environment.UserName, Gamer.SignedInGamers[PlayerIndex.One].Gamertag);
             Assert.DoesNotContain("Marketplace", Output());
+            Assert.DoesNotContain("isn't available in the demo version", Output());
 
-            Press("a");
+            Press("b", "Down", "a");
             Wait(() => Output().Contains("Marketplace"));
             Assert.True(Guide.IsTrialMode);
             Assert.Equal(MenuState.Main, Page());

@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
 namespace WELNEVIK.Tests
@@ -105,6 +106,40 @@ namespace WELNEVIK.Tests
             WELNEVIK.GameSpeed = 5;
             Press("Down", "a");
             Assert.Equal(MenuState.Main, Page());
+        }
+
+        [Fact]
+        public void B7_InGameMenuRowsDoWhatTheySay()
+        {
+            // Nothing in the game opens this page; it is shown from the title as ShowMainMenuNow
+            // shows a page.
+            void Open()
+            {
+                ToMainMenu();
+                Press("b");
+                Menu.SetMenuState(MenuState.Game);
+                WELNEVIK.GameState = GameState.Menu;
+            }
+
+            Open();
+            Press("Down", "a");
+            Assert.Equal(MenuState.Game, Page());
+            Press("Down", "Down", "Down", "a");
+            Assert.Equal(MenuState.Main, Page());
+            try
+            {
+                Guide.IsTrialMode = false;
+                Open();
+                Press("Down", "Down", "a");
+                Assert.Equal(MenuState.Highscore, Page());
+                Open();
+                Press("Up", "a");
+                Assert.Equal(MenuState.Main, Page());
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+            }
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// <summary>
     /// Draws an avatar; this stand-in draws nothing.
     /// </summary>
-    public class AvatarRenderer
+    public class AvatarRenderer : IDisposable
     {
         /// <summary>
         /// 71 bones, each bone's parent before it; the root has none.
@@ -104,6 +104,13 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
+        {
+        }
+
+        /// <summary>
+        /// This stand-in holds no graphics resources, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
         {
         }
     }
