@@ -658,25 +658,25 @@ namespace WELNEVIK
 			cameraArc = MathHelper.Clamp(cameraArc, -90, 90);
 			cameraDistance = MathHelper.Clamp(cameraDistance, CameraMinDistance, CameraMaxDistance);
 
-			Matrix intern = Matrix.CreateLookAt(new Vector3(0, 0, cameraDistance), new Vector3(0, 1, 0), Vector3.Up);
-			Matrix @extern;
+			Matrix lookAt = Matrix.CreateLookAt(new Vector3(0, 0, cameraDistance), new Vector3(0, 1, 0), Vector3.Up);
+			Matrix offset;
 
 			// The camera offsets differ for the 640-wide display so that the avatar lines up with
 			// the scaled board.
 			if (GraphicsDevice.DisplayMode.Width == 640)
 			{
 				cameraDistance = 5.4f;
-				@extern = Matrix.CreateTranslation(new Vector3(1.85f, 0.42f, 0));
+				offset = Matrix.CreateTranslation(new Vector3(1.85f, 0.42f, 0));
 			}
 			else
 			{
 				cameraDistance = 5.0f;
-				@extern = Matrix.CreateTranslation(new Vector3(2.32f, 0.47f, 0));
+				offset = Matrix.CreateTranslation(new Vector3(2.32f, 0.47f, 0));
 			}
 
 			view = Matrix.CreateRotationY(MathHelper.ToRadians(cameraRotation)) *
 				Matrix.CreateRotationX(MathHelper.ToRadians(cameraArc)) *
-				intern * @extern;
+				lookAt * offset;
 		}
 
 		protected override void Draw(GameTime time)
@@ -775,34 +775,33 @@ namespace WELNEVIK
 		/// </summary>
 		private void UpdateTransforms()
 		{
-			// These locals shadow the static celebrate counter inside this method.
-			var celebrate = celebrateAnimation.BoneTransforms;
-			var wave = waveAnimation.BoneTransforms;
+			var celebrateBones = celebrateAnimation.BoneTransforms;
+			var waveBones = waveAnimation.BoneTransforms;
 
 			if (animationPlaybackMode == AnimationPlaybackMode.All)
 			{
 				for (int bone = 0; bone < finalBoneTransforms.Count; bone++)
 				{
-					finalBoneTransforms[bone] = celebrate[bone];
+					finalBoneTransforms[bone] = celebrateBones[bone];
 				}
 
 				for (int bone = 0; bone < rightArmBones.Count; bone++)
 				{
-					finalBoneTransforms[rightArmBones[bone]] = wave[rightArmBones[bone]];
+					finalBoneTransforms[rightArmBones[bone]] = waveBones[rightArmBones[bone]];
 				}
 			}
 			else if (animationPlaybackMode == AnimationPlaybackMode.Celebrate)
 			{
 				for (int bone = 0; bone < finalBoneTransforms.Count; bone++)
 				{
-					finalBoneTransforms[bone] = celebrate[bone];
+					finalBoneTransforms[bone] = celebrateBones[bone];
 				}
 			}
 			else if (animationPlaybackMode == AnimationPlaybackMode.Wave)
 			{
 				for (int bone = 0; bone < finalBoneTransforms.Count; bone++)
 				{
-					finalBoneTransforms[bone] = wave[bone];
+					finalBoneTransforms[bone] = waveBones[bone];
 				}
 			}
 		}
@@ -1252,19 +1251,19 @@ namespace WELNEVIK
 					// The current 10 entries plus the new score are sorted together and the first
 					// 10 are kept. The lowest one falls off. The stored arrays must hold at least
 					// 10 entries.
-					Highscore[] htemp1 = new Highscore[11];
-					Array.Copy(High_Random, htemp1, 10);
-					htemp1[10] = new Highscore(cname, points);
-					Array.Sort(htemp1, new HighscoreComparer());
-					Array.Copy(htemp1, High_Random, 10);
+					Highscore[] htemp = new Highscore[11];
+					Array.Copy(High_Random, htemp, 10);
+					htemp[10] = new Highscore(cname, points);
+					Array.Sort(htemp, new HighscoreComparer());
+					Array.Copy(htemp, High_Random, 10);
 				}
 				else
 				{
-					Highscore[] htemp2 = new Highscore[11];
-					Array.Copy(High_Constructive, htemp2, 10);
-					htemp2[10] = new Highscore(cname, points);
-					Array.Sort(htemp2, new HighscoreComparer());
-					Array.Copy(htemp2, High_Constructive, 10);
+					Highscore[] htemp = new Highscore[11];
+					Array.Copy(High_Constructive, htemp, 10);
+					htemp[10] = new Highscore(cname, points);
+					Array.Sort(htemp, new HighscoreComparer());
+					Array.Copy(htemp, High_Constructive, 10);
 				}
 
 				// Every table change is written straight back to storage together with the
