@@ -97,13 +97,13 @@ namespace WELNEVIK
 		private const float CameraMaxDistance = 10;
 		private const float CameraMinDistance = 2;
 
-		private float cameraArc = -(float)(Math.PI / 2);
+		private float cameraArc = CameraDefaultArc;
 		private const float CameraDefaultArc = -(float)(Math.PI / 2);
 
-		private float cameraRotation = -(float)(Math.PI / 2);
+		private float cameraRotation = CameraDefaultRotation;
 		private const float CameraDefaultRotation = -(float)(Math.PI / 2);
 
-		private float cameraDistance = 5;
+		private float cameraDistance = CameraDefaultDistance;
 		private const float CameraDefaultDistance = 5;
 		#endregion
 
@@ -214,7 +214,7 @@ namespace WELNEVIK
 			{
 				if (GraphicsDevice.DisplayMode.Width == 640)
 				{
-					WELNEVIK.Scale = new Vector3((float)GraphicsDevice.DisplayMode.Width / 1920f * 2, (float)GraphicsDevice.DisplayMode.Height / 1080f * 2, 1.0f);
+					WELNEVIK.Scale = new Vector3(GraphicsDevice.DisplayMode.Width / 1920f * 2, GraphicsDevice.DisplayMode.Height / 1080f * 2, 1.0f);
 				}
 				else
 				{
@@ -670,7 +670,7 @@ namespace WELNEVIK
 			}
 			else
 			{
-				cameraDistance = 5.0f;
+				cameraDistance = CameraDefaultDistance;
 				offset = Matrix.CreateTranslation(new Vector3(2.32f, 0.47f, 0));
 			}
 
