@@ -44,7 +44,7 @@ namespace WELNEVIK
             {
                 instance.Stop();
                 instance.Dispose();
-                instance = null; ;
+                instance = null;
             }
         }
         /// <summary>
@@ -220,7 +220,7 @@ namespace WELNEVIK
         {
             get
             {
-                if (instance == null || instance.IsDisposed || instance.IsDisposed)
+                if (instance == null || instance.IsDisposed)
                     return true;
                 return false;
             }
