@@ -108,7 +108,7 @@ namespace WELNEVIK
                     string message = "You did not select a valid title storage device. Your configuration will not be saved!\n\nDo you want to retry?";
                     string[] options = { "Yes. Select new storage.", "No. Continue without storage." };
                     // This async box hands the answer to ReselectDevice; option 0 is the retry.
-                    Guide.BeginShowMessageBox(title, message, options, 0, Microsoft.Xna.Framework.GamerServices.MessageBoxIcon.Warning, ReselectDevice, null);
+                    Guide.BeginShowMessageBox(title, message, options, 0, MessageBoxIcon.Warning, ReselectDevice, null);
                 }
                 catch { }
             }
@@ -190,7 +190,7 @@ namespace WELNEVIK
         }
 
         /// <summary>
-        /// asxyc call for container.
+        /// async call for container.
         /// </summary>
         /// <param name="result"> result </param>
         private void ContainerReady(IAsyncResult result)

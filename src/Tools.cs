@@ -159,7 +159,7 @@ namespace WELNEVIK
         }
 
         /// <summary>
-        /// Lility Function for gradients (3 things are possible).
+        /// Utility Function for gradients (3 things are possible).
         /// </summary>
         /// <param name="amount">Amount of Squares, 1-7</param>
         /// <returns>String, representing requested squares. 0 Squares = ""</returns>
@@ -178,11 +178,11 @@ namespace WELNEVIK
                 case 6: return "~ ~ ~ ~ ~ ~";
                 case 7: return "~ ~ ~ ~ ~ ~ ~";
                 default: return "";
-            };
+            }
         }
 
         /// <summary>
-        /// Lility Function for visuals (15 levels).
+        /// Utility Function for visuals (15 levels).
         /// </summary>
         /// <param name="amount">Amount of Lines, 1-15.</param>
         /// <returns>String, representing requested squares. 0 Squares = ""</returns>
@@ -208,7 +208,7 @@ namespace WELNEVIK
                 case 14: return "| | | | | | | | | | | | | |";
                 case 15: return "| | | | | | | | | | | | | | |";
                 default: return "";
-            };
+            }
         }
 
         /// <summary>
@@ -350,11 +350,11 @@ namespace WELNEVIK
                     // GamerPrivilegeException, handled next.
                     Guide.ShowComposeMessage(index, "Please check out Color Sense on Xbox Live Indie Games (XBLIG). It's an addictive and effective mind game to train your brain for only 80 MP.", null);
                 }
-                catch (Microsoft.Xna.Framework.GamerServices.GamerPrivilegeException ex)
+                catch (GamerPrivilegeException ex)
                 {
                     // The privilege case offers a sign-in, while any other error only shows its
                     // message.
-                    Microsoft.Xna.Framework.GamerServices.MessageBoxIcon icon = Microsoft.Xna.Framework.GamerServices.MessageBoxIcon.None;
+                    MessageBoxIcon icon = MessageBoxIcon.None;
                     string message = ex.Message;
                     List<MessagingOption> options = new List<MessagingOption>();
                     options.Add(new MessagingOption("Sign-In", new Callback(ShowSignIn)));
