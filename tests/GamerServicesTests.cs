@@ -7,7 +7,7 @@ using Xunit;
 namespace WELNEVIK.Tests
 {
     /// <summary>
-    /// Message boxes, sign-in, purchase, tell a friend, avatars and the trial (issue #3).
+    /// Message boxes, sign-in, purchase, tell a friend, avatars and the trial.
     /// </summary>
     public partial class GameTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace WELNEVIK.Tests
 {
     /// <summary>
-    /// The menu pages, driven with the keys (issue #5).
+    /// The menu pages, driven with the keys.
     /// </summary>
     public partial class GameTests
     {

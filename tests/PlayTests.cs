@@ -6,7 +6,7 @@ using Xunit;
 namespace WELNEVIK.Tests
 {
     /// <summary>
-    /// Playing the two modes, the game over, the trial's end and the title music (issue #5).
+    /// Playing the two modes, the game over, the trial's end and the title music.
     /// </summary>
     public partial class GameTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace WELNEVIK.Tests
 {
     /// <summary>
-    /// The game starts on its title screen with its settings loaded (issues #2 and #4).
+    /// The game starts on its title screen with its settings loaded.
     /// </summary>
     public partial class GameTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace WELNEVIK.Tests
 {
     /// <summary>
-    /// Settings and high scores saved to and loaded from the storage folder (issue #4).
+    /// Settings and high scores saved to and loaded from the storage folder.
     /// </summary>
     public partial class GameTests
     {
