@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
@@ -125,20 +126,34 @@ namespace WELNEVIK.Tests
         }
 
         /// <summary>
-        /// Holds each key until the menu takes it or six frames pass, shorter than the menu's input
-        /// lock, then waits the lock out.
+        /// Holds each key only until the game has read the keyboard once, so the controller
+        /// stand-in holds its button for one frame's updates, shorter than the menu's input lock;
+        /// then waits the lock out.
         /// </summary>
         void Press(params string[] keys)
         {
             foreach (string key in keys)
             {
-                bool unlocked = !Menu.Locked;
                 GameFixture.Xdotool("windowfocus " + game.Window);
                 GameFixture.Xdotool("keydown " + key);
-                int start = WELNEVIK.Gametime;
-                Wait(() => (unlocked && Menu.Locked) || WELNEVIK.Gametime - start >= 6);
+                Wait(KeyHeld);
                 GameFixture.Xdotool("keyup " + key);
                 Frames(16);
+            }
+        }
+
+        /// <summary>
+        /// Whether the game's keyboard holds a key; the game thread may change it while it is read.
+        /// </summary>
+        static bool KeyHeld()
+        {
+            try
+            {
+                return Keyboard.GetState().GetPressedKeyCount() > 0;
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
             }
         }
 
