@@ -38,6 +38,11 @@ namespace WELNEVIK.Tests
             thread = new Thread(() => WELNEVIK.Main(new string[0]));
             thread.Start();
             GameTests.Wait(() => WELNEVIK.Gametime > 30, 60);
+
+            // A frame here runs several updates back to back, all with the same input, and a slow
+            // one up to 30; capped at 8, a key held over two frames stays within the menu's input
+            // lock, which reads the pad again on the 17th update.
+            WELNEVIK.Game.MaxElapsedTime = TimeSpan.FromTicks(WELNEVIK.Game.TargetElapsedTime.Ticks * 8);
             Window = Xdotool("search --sync --onlyvisible --pid " + Environment.ProcessId).Split('\n')[0];
         }
 
